@@ -42,6 +42,7 @@ IsFogActive = false;
 // skip.
 envMan.SetForceEnvironment("");
 FogEnvironmentController.OnFogEnd();
+if (NightFeeders.Registration.Config.DespawnOnFogEnd.Value) CreatureSpawner.DespawnCreatures();
 }
 
 [HarmonyPatch(typeof(EnvMan), "FixedUpdate")]
