@@ -1,7 +1,6 @@
 // Stand-in for the BepInEx plug-in loader (BepInEx.dll): paths, the plug-in base class and the
 // chainloader that starts plug-ins. A plain stand-in that lets the plug-in's code run.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -52,7 +51,6 @@ namespace BepInEx.Bootstrap
     public static class Chainloader
     {
         private static GameObject manager;
-        public static readonly List<BaseUnityPlugin> Plugins = new List<BaseUnityPlugin>();
 
         // As BepInEx does: Unity's log joins BepInEx's, then each plug-in class is added to the
         // kept manager object, where Unity wakes it.
@@ -67,7 +65,7 @@ namespace BepInEx.Bootstrap
             foreach (Type type in assemblies.SelectMany(a => a.GetTypes()).Where(t => typeof(BaseUnityPlugin).IsAssignableFrom(t) && t.GetCustomAttribute<BepInPlugin>() != null))
             {
                 new ManualLogSource("BepInEx").LogInfo($"Loading [{type.GetCustomAttribute<BepInPlugin>().Name}]");
-                Plugins.Add((BaseUnityPlugin)manager.AddComponent(type));
+                manager.AddComponent(type);
             }
         }
     }

@@ -30,12 +30,10 @@ internal abstract class CustomSyncedValueBase
 {
     public object LocalBaseValue;
     public object BoxedValue;
-    public readonly string Identifier;
     protected bool localIsOwner;
 
     protected CustomSyncedValueBase(ConfigSync configSync, string identifier, Type type, int priority)
     {
-        Identifier = identifier;
         localIsOwner = configSync.IsSourceOfTruth;
         configSync.CustomValues.Add(this);
     }

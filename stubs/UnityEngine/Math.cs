@@ -60,8 +60,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        private static System.Random rng = new System.Random();
-        public static void InitState(int seed) => rng = new System.Random(seed);
+        private static readonly System.Random rng = new System.Random();
 
         // The integer form excludes the maximum, and gives the minimum when both are equal.
         public static int Range(int minInclusive, int maxExclusive) =>
