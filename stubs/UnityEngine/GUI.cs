@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum EventType { MouseDown = 0, Repaint = 7, Layout = 8 }
+    public enum EventType { Repaint = 7 }
     public enum TextAnchor { MiddleLeft = 3, MiddleCenter = 4 }
     public enum FontStyle { Normal, Bold }
 

@@ -64,8 +64,8 @@ namespace UnityEngine
     public class MeshRenderer : Renderer { }
 
     public enum ParticleSystemRenderMode { Billboard }
-    public enum ParticleSystemSimulationSpace { Local, World }
-    public enum ParticleSystemShapeType { Sphere = 0, Cone = 4 }
+    public enum ParticleSystemSimulationSpace { Local }
+    public enum ParticleSystemShapeType { Sphere = 0 }
 
     public class ParticleSystemRenderer : Renderer
     {

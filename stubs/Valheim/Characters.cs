@@ -5,7 +5,7 @@ using UnityEngine;
 
 public class Character : MonoBehaviour
 {
-    public enum Faction { Players, ForestMonsters, Undead, Boss }
+    public enum Faction { Players, ForestMonsters, Boss }
 
     public string m_name = "";
     public Faction m_faction = Faction.ForestMonsters;
