@@ -20,6 +20,9 @@ namespace UnityEngine
         public static AssetBundle LoadFromStream(Stream stream)
         {
             var bundle = new AssetBundle();
+            Type[] components = AppDomain.CurrentDomain.GetAssemblies()
+                .SelectMany(a => { try { return a.GetTypes(); } catch { return Type.EmptyTypes; } })
+                .Where(typeof(Component).IsAssignableFrom).ToArray();
             using var reader = new StreamReader(stream);
             for (string line; (line = reader.ReadLine()) != null;)
             {
@@ -28,7 +31,7 @@ namespace UnityEngine
                 var asset = new GameObject(parts[0].Trim(), false);
                 foreach (string typeName in parts[1].Split(',').Select(t => t.Trim()).Where(t => t.Length > 0))
                 {
-                    Component c = asset.AddComponent(ComponentType(typeName));
+                    Component c = asset.AddComponent(components.First(t => t.Name == typeName));
                     if (c is AudioSource source) source.clip = AudioClip.Create(asset.name, 1, 1, 44100, false);
                     if (c is Renderer renderer) renderer.sharedMaterial = new Material(new Shader("Standard"));
                 }
@@ -39,9 +42,5 @@ namespace UnityEngine
         }
 
         public T LoadAsset<T>(string name) where T : Object => assets.TryGetValue(name, out Object asset) ? asset as T : null;
-
-        private static Type ComponentType(string name) => AppDomain.CurrentDomain.GetAssemblies()
-            .SelectMany(a => { try { return a.GetTypes(); } catch { return Type.EmptyTypes; } })
-            .First(t => t.Name == name && typeof(Component).IsAssignableFrom(t));
     }
 }
