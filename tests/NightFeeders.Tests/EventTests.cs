@@ -1,4 +1,3 @@
-using System.Linq;
 using NightFeeders.Core;
 using NightFeeders.Registration;
 using UnityEngine;
@@ -8,9 +7,6 @@ namespace NightFeeders.Tests;
 
 public class EventTests
 {
-    private static GameObject[] Alive(string prefab) =>
-        Object.FindObjectsOfType<Character>().Select(c => c.gameObject).Where(g => Utils.GetPrefabName(g) == prefab).ToArray();
-
     [Fact]
     public void EventNightIsTheNightOfEveryIntervalDayAndIsLogged()
     {
@@ -128,7 +124,7 @@ public class EventTests
             Config.CreatureCountMax.Value = 3;
         });
         Host.Night(5, 0.1f);
-        GameObject[] dancers = Alive("Zombie_Dancer_Selririo");
+        GameObject[] dancers = Host.Alive("Zombie_Dancer_Selririo");
         Assert.Equal(2, dancers.Length);
         Assert.All(dancers, d => Assert.InRange(Vector3.Distance(d.transform.position, player.transform.position), 0f, 50.5f));
         player.transform.position = new Vector3(2500f, 0f, 0f);
@@ -142,14 +138,14 @@ public class EventTests
         Host.Load(settings: () => Config.CreatureList.Value = "NoSuchCreature");
         Host.Night(5, 0.1f);
         Assert.True(FogController.IsFogActive);
-        Assert.Empty(Alive("NoSuchCreature"));
+        Assert.Empty(Host.Alive("NoSuchCreature"));
         Host.Load(settings: () => { Config.CreatureList.Value = "Zombie_Dancer_Selririo"; Config.CreatureBiomes.Value = "BlackForest"; });
         Host.Night(5, 0.1f);
-        Assert.Empty(Alive("Zombie_Dancer_Selririo"));
+        Assert.Empty(Host.Alive("Zombie_Dancer_Selririo"));
         Player player = Host.Load(settings: () => { Config.CreatureList.Value = "Zombie_Dancer_Selririo"; Config.DespawnOnFogEnd.Value = false; });
         Host.Night(5, 0.1f);
         player.transform.position = new Vector3(2500f, 0f, 0f);
         EngineLoop.RunFrame();
-        Assert.Single(Alive("Zombie_Dancer_Selririo"));
+        Assert.Single(Host.Alive("Zombie_Dancer_Selririo"));
     }
 }

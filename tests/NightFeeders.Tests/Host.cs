@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using BepInEx;
 using BepInEx.Bootstrap;
@@ -7,6 +8,7 @@ using BepInEx.Configuration;
 using NightFeeders;
 using NightFeeders.Registration;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -30,6 +32,9 @@ internal static class Host
         Chainloader.Start(typeof(NightFeedersPlugin).Assembly);
         IntervalReadAtStart = Config.EventIntervalDays.Value;
     }
+
+    public static GameObject[] Alive(string prefab) =>
+        Object.FindObjectsOfType<Character>().Select(c => c.gameObject).Where(g => Utils.GetPrefabName(g) == prefab).ToArray();
 
     public static string Log => File.ReadAllText(Path.Combine(Root, "LogOutput.log"));
 

@@ -65,13 +65,13 @@ public class SunriseTests
         Host.Load();
         Host.Night(4, 0.5f);
         Assert.DoesNotContain(Object.FindObjectsOfType<Character>(), c => Utils.GetPrefabName(c.gameObject).Contains("Selririo"));
-        Assert.Contains(Object.FindObjectsOfType<Character>(), c => Utils.GetPrefabName(c.gameObject) == "Greyling");
+        Assert.NotEmpty(Host.Alive("Greyling"));
         Assert.All(Entries(n => true), e => Assert.True(e.m_enabled));
         Host.Night(5, 0.5f);
-        Assert.Contains(Object.FindObjectsOfType<Character>(), c => Utils.GetPrefabName(c.gameObject) == "Zombie_Selririo1");
+        Assert.NotEmpty(Host.Alive("Zombie_Selririo1"));
         Host.Load(settings: () => Config.EventEnabled.Value = false);
         Host.Night(5, 0.5f);
-        Assert.DoesNotContain(Object.FindObjectsOfType<Character>(), c => Utils.GetPrefabName(c.gameObject) == "Zombie_Selririo1");
+        Assert.Empty(Host.Alive("Zombie_Selririo1"));
     }
 
     [Fact]
