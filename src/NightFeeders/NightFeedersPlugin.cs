@@ -50,7 +50,13 @@ public class NightFeedersPlugin : BaseUnityPlugin
     /// <summary>
     /// Binds a setting in the plug-in's config file and hands it to ServerSync.
     /// </summary>
-    public ConfigEntry<T> config<T>(string group, string name, T value, string description, bool synchronizedSetting = true)
+    public ConfigEntry<T> config<T>(string group, string name, T value, string description, bool synchronizedSetting = true) =>
+        config(group, name, value, new ConfigDescription(description), synchronizedSetting);
+
+    /// <summary>
+    /// Same as the string overload, with the description's acceptable values kept on the entry.
+    /// </summary>
+    public ConfigEntry<T> config<T>(string group, string name, T value, ConfigDescription description, bool synchronizedSetting = true)
     {
         ConfigEntry<T> configEntry = Config.Bind(group, name, value, description);
         ConfigSync.AddConfigEntry(configEntry).SynchronizedConfig = synchronizedSetting;

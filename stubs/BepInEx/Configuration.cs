@@ -1,5 +1,6 @@
 // Stand-in for the BepInEx plug-in loader (BepInEx.dll): the config file. Bind reads the value saved
-// in the file, else takes the default, and saves the file with sections, descriptions and keys.
+// in the file, else takes the default, keeps each value within its description's acceptable values,
+// and saves the file with sections, descriptions and keys.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -13,16 +14,33 @@ namespace BepInEx.Configuration
     public class ConfigDescription
     {
         public string Description { get; }
+        public AcceptableValueBase AcceptableValues { get; }
 
-        public ConfigDescription(string description, AcceptableValueBase acceptableValues = null, params object[] tags) =>
+        public ConfigDescription(string description, AcceptableValueBase acceptableValues = null, params object[] tags)
+        {
             Description = description;
+            AcceptableValues = acceptableValues;
+        }
     }
 
-    public abstract class AcceptableValueBase { }
+    public abstract class AcceptableValueBase
+    {
+        public abstract object Clamp(object value);
+    }
 
     public class AcceptableValueRange<T> : AcceptableValueBase where T : IComparable
     {
-        public AcceptableValueRange(T minValue, T maxValue) { }
+        private readonly T minValue, maxValue;
+
+        public AcceptableValueRange(T minValue, T maxValue)
+        {
+            this.minValue = minValue;
+            this.maxValue = maxValue;
+        }
+
+        // A value below the range takes its minimum, one above it its maximum.
+        public override object Clamp(object value) =>
+            minValue.CompareTo(value) > 0 ? minValue : maxValue.CompareTo(value) < 0 ? maxValue : value;
     }
 
     public abstract class ConfigEntryBase
@@ -76,7 +94,7 @@ namespace BepInEx.Configuration
             get => value;
             set
             {
-                this.value = value;
+                this.value = Description.AcceptableValues == null ? value : (T)Description.AcceptableValues.Clamp(value);
                 ConfigFile.Save();
             }
         }

@@ -56,7 +56,7 @@ public class ContentTests
             Assert.Same(ObjectDB.instance.GetItemPrefab(item), ZNetScene.instance.GetPrefab(item));
             Assert.DoesNotContain("$", English(ObjectDB.instance.GetItemPrefab(item).GetComponent<ItemDrop>().m_itemData.m_shared.m_name));
         }
-        Assert.Equal("Silver Deadeye Crossbow", English("$item_boltsilver_selririo"));
+        Assert.Equal("Silver Deadeye Bolt", English("$item_boltsilver_selririo"));
         Assert.All(Prefabs, p => Assert.NotNull(ZNetScene.instance.GetPrefab(p)));
     }
 

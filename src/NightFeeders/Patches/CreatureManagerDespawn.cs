@@ -408,7 +408,7 @@ namespace NightFeeders.Patches
                 "Zombie_Crawler_Selririo", "Zombie_Brute_Selririo", "Zombie_Bat_Selririo",
                 "Zombie_Croc_Selririo", "Zombie_Goblin_Selririo1", "Zombie_Goblin_Selririo2",
                 "Zombie_Squito_Selririo", "ZombieTrollBerserker_Selririo",
-                "Zombie_Dancer_Selririo", "Zombie_Tyrant_Selririo",
+                "Zombie_Dancer_Selririo", "ZombieTrollBerserker_Dancer_Selririo", "Zombie_Tyrant_Selririo",
             },
             System.StringComparer.OrdinalIgnoreCase);
 
@@ -421,7 +421,7 @@ namespace NightFeeders.Patches
 
         /// <summary>
         /// Reflectively walks the SpawnSystem/SpawnSystemList graph and
-        /// disables ONLY entries whose prefab is exactly one of this mod's 13
+        /// disables ONLY entries whose prefab is exactly one of this mod's 14
         /// NightFeeder variants. Every other spawn entry is untouched.
         /// </summary>
         private static void Prefix(SpawnSystem __instance,

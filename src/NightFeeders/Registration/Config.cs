@@ -64,6 +64,15 @@ public static class Config
     }
 
     /// <summary>
+    /// Same as the string overload, but the description also carries the acceptable values.
+    /// </summary>
+    public static ConfigEntry<T>? SyncConfig<T>(string section, string key, T defaultValue, ConfigDescription description)
+    {
+        if (NightFeedersPlugin.context == null) return null;
+        return NightFeedersPlugin.context.config(section, key, defaultValue, description, true);
+    }
+
+    /// <summary>
     /// Must run after NightFeedersPlugin.context is assigned, or every property below is set to
     /// null. BepInEx matches saved values by the exact section and key strings, so renaming one
     /// starts a fresh entry with its default. The number prefixes set the order in the config file.
@@ -82,8 +91,7 @@ public static class Config
         EventIntervalDays = SyncConfig("03 - Fog Behavior", "00 - Event Interval Days", 5,
             new ConfigDescription(
                 "Nightfeeder event interval in Valheim world days. 1 = every night, 3 = every third night, 5 = every fifth night.",
-                new AcceptableValueRange<int>(1, int.MaxValue))
-                .Description);
+                new AcceptableValueRange<int>(1, int.MaxValue)));
         FogGlobal = SyncConfig("03 - Fog Behavior", "01 - Global Fog", false,
             "If true, fog affects entire map. If false, only specific biomes listed below");
         FogBiomes = SyncConfig("03 - Fog Behavior", "02 - Allowed Biomes", "Meadows,BlackForest,Plains",

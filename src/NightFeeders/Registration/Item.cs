@@ -110,7 +110,7 @@ public static class Item
         Crossbow_Silver_Deadeye_Selririo.Description.English("");
 
         BoltSilver_Selririo = new ItemManager.Item(bundleName, "BoltSilver_Selririo", "assets");
-        BoltSilver_Selririo.Name.English("Silver Deadeye Crossbow");
+        BoltSilver_Selririo.Name.English("Silver Deadeye Bolt");
         BoltSilver_Selririo.Description.English("");
         // The calls below register plain prefabs, such as sounds, projectiles and effects, rather
         // than inventory items. Other prefabs and settings find them by name once registered.
