@@ -19,7 +19,7 @@ public class NightFeedersPlugin : BaseUnityPlugin
     internal const string ModName = "NightFeeders";
     internal const string ModVersion = "1.0.0";
     internal const string ModGUID = "Selririo.NightFeeders";
-    private const string BundleName = "themistfeeds";
+    internal const string BundleName = "themistfeeds";
 
     public static NightFeedersPlugin context;
     public static ManualLogSource NightFeedersLogger;

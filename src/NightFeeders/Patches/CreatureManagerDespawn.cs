@@ -13,7 +13,7 @@ namespace NightFeeders.Patches
         // While it is day, every loaded NightFeeder catches fire. Once it has
         // burned for BurnTicks of world time, its owner spawns an explosion
         // and removes it.
-        private const float KSweepIntervalSeconds = 1f;
+        private const float SweepIntervalSeconds = 1f;
         /// <summary>
         /// DateTime ticks are 100 ns each, so 50,000,000 ticks is 5 seconds of world time after the
         /// burn start.
@@ -71,7 +71,7 @@ namespace NightFeeders.Patches
 
                 // Sweeps run at most once per second of game time, not on every FixedUpdate.
                 if (Time.time < _nextSweepTime) return;
-                _nextSweepTime = Time.time + KSweepIntervalSeconds;
+                _nextSweepTime = Time.time + SweepIntervalSeconds;
 
                 ProcessLoadedNightFeeders();
             }
@@ -80,8 +80,7 @@ namespace NightFeeders.Patches
 
         private static void ProcessLoadedNightFeeders()
         {
-            System.DateTime now = ZNet.instance.GetTime();
-            long nowTicks = now.Ticks;
+            long nowTicks = ZNet.instance.GetTime().Ticks;
             HashSet<ZDOID> seen = new HashSet<ZDOID>();
             int burned = 0;
 
@@ -99,11 +98,11 @@ namespace NightFeeders.Patches
                 // The burn start is kept in the ZDO so every client and any later owner measure
                 // the same burn. Only the owner writes it; other clients skip the creature until
                 // the value reaches them.
-                long start = zdo.GetLong("Selririo.NightFeeders.SunriseBurnStart", 0L);
+                long start = zdo.GetLong(BurnStartKey, 0L);
                 if (start == 0L && nview.IsOwner())
                 {
                     start = nowTicks;
-                    zdo.Set("Selririo.NightFeeders.SunriseBurnStart", start);
+                    zdo.Set(BurnStartKey, start);
                 }
                 if (start == 0L) continue;
 
@@ -168,7 +167,7 @@ namespace NightFeeders.Patches
             int active = 0;
             foreach (GameObject f in LocalFlames.Values)
                 if (f != null && f.GetComponent<AudioSource>() != null) active++;
-            if (active >= 8) return;
+            if (active >= MaxLocalFireLoops) return;
 
             AudioClip clip = GetFireLoopClip();
             if (clip == null) return;
@@ -176,7 +175,7 @@ namespace NightFeeders.Patches
             source.playOnAwake = false;
             source.clip = clip;
             source.loop = true;
-            source.volume = 0.38f;
+            source.volume = FireLoopVolume;
             source.spatialBlend = 1f;
             source.rolloffMode = AudioRolloffMode.Logarithmic;
             source.minDistance = 3f;
@@ -193,7 +192,7 @@ namespace NightFeeders.Patches
             if (Time.time < _nextSoundLookupTime) return null;
             _nextSoundLookupTime = Time.time + 3f;
 
-            GameObject source = ZNetScene.instance != null ? ZNetScene.instance.GetPrefab("sfx_fire_loop") : null;
+            GameObject source = ZNetScene.instance != null ? ZNetScene.instance.GetPrefab(FireLoopPrefabName) : null;
             if (source != null)
             {
                 AudioSource[] audio = source.GetComponentsInChildren<AudioSource>(true);
@@ -357,7 +356,7 @@ namespace NightFeeders.Patches
 
         private static void SpawnExplosion(Vector3 position)
         {
-            GameObject fxPrefab = ZNetScene.instance.GetPrefab("fx_fireball_staff_explosion");
+            GameObject fxPrefab = ZNetScene.instance.GetPrefab(DeathEffectName);
             // A missing effect prefab only skips the effect; the creature is still removed, and
             // the warning is logged once.
             if (fxPrefab == null)
@@ -608,7 +607,7 @@ namespace NightFeeders.Patches
         {
             if (musicMan == null) return;
 
-            AssetBundle bundle = NightFeedersPlugin.GetAssetBundle("themistfeeds");
+            AssetBundle bundle = NightFeedersPlugin.GetAssetBundle(NightFeedersPlugin.BundleName);
             if (bundle == null)
             {
                 NightFeedersPlugin.NightFeedersLogger.LogWarning(
