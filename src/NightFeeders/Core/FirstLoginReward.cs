@@ -26,19 +26,19 @@ namespace NightFeeders.Core
             // Only the owning instance of the player grants the reward.
             if (player == null || !player.IsOwner()) return;
 
-            string steamID = GetSteamID(player);
+            string playerID = GetPlayerID(player);
             // A non-positive ID or a failed read gives an empty string, and no reward is given.
-            if (string.IsNullOrEmpty(steamID)) return;
+            if (string.IsNullOrEmpty(playerID)) return;
 
-            if (ProcessedThisSession.Contains(steamID))
+            if (ProcessedThisSession.Contains(playerID))
                 return;
 
-            string trackingFile = Path.Combine(TrackingFolder, $"{steamID}.txt");
+            string trackingFile = Path.Combine(TrackingFolder, $"{playerID}.txt");
 
             if (File.Exists(trackingFile))
             {
                 // Players already on file are remembered, so later calls skip the disk check.
-                ProcessedThisSession.Add(steamID);
+                ProcessedThisSession.Add(playerID);
                 return;
             }
 
@@ -48,8 +48,8 @@ namespace NightFeeders.Core
             {
                 // If writing fails, only the session set blocks repeats. After ClearSession or a
                 // restart the reward is granted again.
-                CreateTrackingFile(trackingFile, steamID);
-                ProcessedThisSession.Add(steamID);
+                CreateTrackingFile(trackingFile, playerID);
+                ProcessedThisSession.Add(playerID);
             }
         }
 
@@ -93,14 +93,14 @@ namespace NightFeeders.Core
             return true;
         }
 
-        private static void CreateTrackingFile(string filePath, string steamID)
+        private static void CreateTrackingFile(string filePath, string playerID)
         {
             try
             {
                 Directory.CreateDirectory(TrackingFolder);
 
                 string trackingContent =
-                    "Steam ID: " + steamID + "\n" +
+                    "Steam ID: " + playerID + "\n" +
                     $"First Login: {DateTime.Now:yyyy-MM-dd HH:mm:ss}\n" +
                     $"Server Time: {ZNet.instance?.GetTimeSeconds() ?? 0}\n";
                 File.WriteAllText(filePath, trackingContent);
@@ -112,14 +112,14 @@ namespace NightFeeders.Core
         }
 
         /// <summary>
-        /// Returns the game's player ID as text, despite the method's name.
+        /// Returns the game's player ID as text.
         /// </summary>
-        private static string GetSteamID(Player player)
+        private static string GetPlayerID(Player player)
         {
             try
             {
-                long steamID = player.GetPlayerID();
-                return steamID > 0 ? steamID.ToString() : string.Empty;
+                long playerID = player.GetPlayerID();
+                return playerID > 0 ? playerID.ToString() : string.Empty;
             }
             catch { }
 
