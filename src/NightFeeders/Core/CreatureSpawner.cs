@@ -12,9 +12,9 @@ namespace NightFeeders.Core { public static class CreatureSpawner
     private static bool IsInAllowedCreatureBiome(){
 if (Player.m_localPlayer == null) return false;
 Heightmap.Biome currentBiome = Player.m_localPlayer.GetCurrentBiome();
-string[] linBiomes = NightFeeders.Registration.Config.CreatureBiomes.Value.Split(',');
+string[] allowedBiomes = NightFeeders.Registration.Config.CreatureBiomes.Value.Split(',');
 
-foreach (string entry in linBiomes){
+foreach (string entry in allowedBiomes){
     if (currentBiome.ToString().Equals(entry.Trim(), StringComparison.OrdinalIgnoreCase)) return true;
 }
 

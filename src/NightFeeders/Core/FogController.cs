@@ -13,9 +13,9 @@ namespace NightFeeders.Core { public static class FogController
     private static bool IsInAllowedBiome(){
 if (Player.m_localPlayer == null) return false;
 Heightmap.Biome currentBiome = Player.m_localPlayer.GetCurrentBiome();
-string[] blinBiomes = NightFeeders.Registration.Config.FogBiomes.Value.Split(',');
+string[] allowedBiomes = NightFeeders.Registration.Config.FogBiomes.Value.Split(',');
 
-foreach (string entry in blinBiomes){
+foreach (string entry in allowedBiomes){
     if (currentBiome.ToString().Equals(entry.Trim(), StringComparison.OrdinalIgnoreCase)){
         return true;
     }
