@@ -23,9 +23,8 @@ public static class NightFeedersLocalizationCompat
             {
                 var dict = field.GetValue(localization) as IDictionary<string, string>;
                 if (dict == null) continue;
-                var isReadOnly = dict.IsReadOnly;
                 // Read-only dictionaries would throw on write, so they are skipped.
-                if (isReadOnly) continue;
+                if (dict.IsReadOnly) continue;
                 // Strictly greater, so on equal counts the first field found wins.
                 if (dict.Count > bestCount)
                 {

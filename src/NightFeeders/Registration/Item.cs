@@ -1,5 +1,4 @@
 using ItemManager;
-using UnityEngine;
 
 namespace NightFeeders.Registration;
 
@@ -114,61 +113,61 @@ public static class Item
         BoltSilver_Selririo.Description.English("");
         // The calls below register plain prefabs, such as sounds, projectiles and effects, rather
         // than inventory items. Other prefabs and settings find them by name once registered.
-        GameObject SilverSFX_Selririo = ItemManager.PrefabManager.RegisterPrefab(
+        ItemManager.PrefabManager.RegisterPrefab(
         bundleName, "sfx_themistiswatchingyou",
         "assets");
-        GameObject Z_Brute_Projectile_Selririo = ItemManager.PrefabManager.RegisterPrefab(
+        ItemManager.PrefabManager.RegisterPrefab(
               bundleName, "Zombie_Brute_Projectile_Selririo",
               "assets");
-        GameObject Scream_NF = ItemManager.PrefabManager.RegisterPrefab(
+        ItemManager.PrefabManager.RegisterPrefab(
               bundleName, "sfx_zomattackscream_Selririo",
               "assets");
-        GameObject sfx_zomTscream_Selririo = ItemManager.PrefabManager.RegisterPrefab(
+        ItemManager.PrefabManager.RegisterPrefab(
               bundleName, "sfx_zomTscream_Selririo",
               "assets");
-        GameObject sfx_alert_sfx_idle_zt = ItemManager.PrefabManager.RegisterPrefab(
+        ItemManager.PrefabManager.RegisterPrefab(
               bundleName, "sfx_alert_sfx_idle_zt",
               "assets");
-        GameObject sfx_idle_zt = ItemManager.PrefabManager.RegisterPrefab(
+        ItemManager.PrefabManager.RegisterPrefab(
               bundleName, "sfx_idle_zt",
               "assets");
-        GameObject sfx_Roar_Tyrant_Selririo = ItemManager.PrefabManager.RegisterPrefab(
+        ItemManager.PrefabManager.RegisterPrefab(
               bundleName, "sfx_Roar_Tyrant_Selririo",
               "assets");
-        GameObject ztyrant_throw_projectile_Selririo = ItemManager.PrefabManager.RegisterPrefab(
+        ItemManager.PrefabManager.RegisterPrefab(
               bundleName, "ztyrant_throw_projectile_Selririo",
               "assets");
-        GameObject tyrant_spawn_Selririo = ItemManager.PrefabManager.RegisterPrefab(
+        ItemManager.PrefabManager.RegisterPrefab(
               bundleName, "tyrant_spawn_Selririo",
               "assets");
-        GameObject sfx_nfbat_howl_Selririo = ItemManager.PrefabManager.RegisterPrefab(
+        ItemManager.PrefabManager.RegisterPrefab(
               bundleName, "sfx_nfbat_howl_Selririo",
               "assets");
-        GameObject sfx_flap_NF_Selririo = ItemManager.PrefabManager.RegisterPrefab(
+        ItemManager.PrefabManager.RegisterPrefab(
               bundleName, "sfx_flap_NF_Selririo",
               "assets");
         // Registered like the sounds, so the bundle's mist effect can be found by this name.
-        GameObject Mist_NightfeederFX = ItemManager.PrefabManager.RegisterPrefab(
+        ItemManager.PrefabManager.RegisterPrefab(
               bundleName, "Mist_NightfeederFX",
               "assets");
-        GameObject sfx_nf_idlebat_howl_Selririo2 = ItemManager.PrefabManager.RegisterPrefab(
+        ItemManager.PrefabManager.RegisterPrefab(
               bundleName, "sfx_nf_idlebat_howl_Selririo2",
               "assets");
         // Registered here alongside the hit effect below, so both resolve by name.
-        GameObject fx_nf_death = ItemManager.PrefabManager.RegisterPrefab(
+        ItemManager.PrefabManager.RegisterPrefab(
               bundleName, "fx_nf_death",
               "assets");
-        GameObject fx_terrorquito_hit_Selririo = ItemManager.PrefabManager.RegisterPrefab(
+        ItemManager.PrefabManager.RegisterPrefab(
               bundleName, "fx_terrorquito_hit_Selririo",
               "assets");
 
-        GameObject arbalest_projectile_silver_Selririo = ItemManager.PrefabManager.RegisterPrefab(
+        ItemManager.PrefabManager.RegisterPrefab(
               bundleName, "arbalest_projectile_silver_Selririo",
               "assets");
-        GameObject vfx_arbalestsilver_fire_Selririo = ItemManager.PrefabManager.RegisterPrefab(
+        ItemManager.PrefabManager.RegisterPrefab(
               bundleName, "vfx_arbalestsilver_fire_Selririo",
               "assets");
-        GameObject vfx_arrowhitsilver_Selririo = ItemManager.PrefabManager.RegisterPrefab(
+        ItemManager.PrefabManager.RegisterPrefab(
               bundleName, "vfx_arrowhitsilver_Selririo",
               "assets");
     }
